@@ -1,0 +1,147 @@
+using System;
+using System.Data;
+using System.Text;
+using Common;
+using Bmb05106Models;
+using System.Collections.Generic;
+using System.Data.SQLite;
+
+namespace Bmb05106DAL
+{
+    public class DbBody270Info
+    {
+        public bool AddBody270Info(Body270Info body270Info)
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Clear();
+            strSql.Append("insert into Body270Info (");
+            strSql.Append("userId, age, heightCm, sex, weightKg,");
+            strSql.Append("z20KhzRightArmEnCode,   z20KhzLeftArmEnCode,  z20KhzTrunkEnCode,  z20KhzRightLegEnCode, z20KhzLeftLegEnCode, ");
+            strSql.Append("z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode, z100KhzLeftLegEnCode, ");
+            strSql.Append("phase50KHz");
+            strSql.Append(") values (");
+            strSql.Append($"@userId,{body270Info.Age},{body270Info.HeightCm},{body270Info.Sex},{body270Info.WeightKg},");
+            strSql.Append($"{body270Info.Z20KhzRightArmEnCode},{body270Info.Z20KhzLeftArmEnCode},{body270Info.Z20KhzTrunkEnCode},{body270Info.Z20KhzRightLegEnCode},{body270Info.Z20KhzLeftLegEnCode},");
+            strSql.Append($"{body270Info.Z100KhzRightArmEnCode},{body270Info.Z100KhzLeftArmEnCode},{body270Info.Z100KhzTrunkEnCode},{body270Info.Z100KhzRightLegEnCode},{body270Info.Z100KhzLeftLegEnCode},");
+            strSql.Append($"{body270Info.Phase50KHz}");
+            strSql.Append(")");
+            int rows = SqLiteHelper.ExecuteNonQuery(strSql.ToString(), new SQLiteParameter("@userId", body270Info.UserId));
+            if (rows == 1)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public bool DelBody270Info(string userId)
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Clear();
+            strSql.Append("delete from Body270Info where userId = @userId");
+            int rows = SqLiteHelper.ExecuteNonQuery(strSql.ToString(), new SQLiteParameter("@userId", userId));
+            if (rows == 1)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        public int DelBody270InfoAll()
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Clear();
+            strSql.Append("delete from Body270Info");
+            int rows = SqLiteHelper.ExecuteNonQuery(strSql.ToString());
+            return rows;
+
+        }
+
+
+        public DataSet GetBody270InfoDataSet(string strWhere)
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,phase50KHz ");
+            strSql.Append(" from Body270Info ");
+            if (strWhere.Trim() != "")
+            {
+                strSql.Append(" where " + strWhere);
+            }
+            return SqLiteHelper.ExecuteQueryDataSet(strSql.ToString());
+        }
+
+        public List<Body270Info> GetBody270InfoList()
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,z100KhzLeftLegEnCode, phase50KHz ");
+            strSql.Append(" from Body270Info ");
+            SQLiteDataReader dataSet = SqLiteHelper.ExecuteReader(strSql.ToString()); 
+            List<Body270Info> body270aa = new List<Body270Info>(); 
+            while (dataSet.Read())
+            {
+                body270aa.Add(new Body270Info()
+                {
+                    UserId = (String)dataSet["userId"],
+                    Phase50KHz = (double)dataSet["phase50KHz"],
+                    Age = Convert.ToUInt32(dataSet["age"]),
+                    HeightCm = Convert.ToUInt32(dataSet["heightCm"]),
+                    Sex = Convert.ToUInt32(dataSet["sex"]),
+                    WeightKg = Convert.ToDouble(dataSet["weightKg"]),
+                    Z20KhzRightArmEnCode = Convert.ToUInt32(dataSet["z20KhzRightArmEnCode"]),
+                    Z20KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z20KhzLeftArmEnCode"]),
+                    Z20KhzTrunkEnCode = Convert.ToUInt32(dataSet["z20KhzTrunkEnCode"]),
+                    Z20KhzRightLegEnCode = Convert.ToUInt32(dataSet["z20KhzRightLegEnCode"]),
+                    Z20KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z20KhzLeftLegEnCode"]),
+                    Z100KhzRightArmEnCode = Convert.ToUInt32(dataSet["z100KhzRightArmEnCode"]),
+                    Z100KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z100KhzLeftArmEnCode"]),
+                    Z100KhzTrunkEnCode = Convert.ToUInt32(dataSet["z100KhzTrunkEnCode"]),
+                    Z100KhzRightLegEnCode = Convert.ToUInt32(dataSet["z100KhzRightLegEnCode"]),
+                    Z100KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z100KhzLeftLegEnCode"])
+
+                });
+            }
+            return body270aa;
+        }
+        public List<Body270Info> GetBody270InfoList(string strWhere)
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,z100KhzLeftLegEnCode, phase50KHz ");
+            strSql.Append(" from Body270Info ");
+            if (strWhere.Trim() != "")
+            {
+                strSql.Append(" where " + strWhere);
+            }
+            SQLiteDataReader dataSet = SqLiteHelper.ExecuteReader(strSql.ToString());
+            List<Body270Info> body270aa = new List<Body270Info>();
+            while (dataSet.Read())
+            {
+                body270aa.Add(new Body270Info()
+                {
+                    UserId = (String)dataSet["userId"],
+                    Phase50KHz = (double)dataSet["phase50KHz"],
+                    Age = Convert.ToUInt32(dataSet["age"]),
+                    HeightCm = Convert.ToUInt32(dataSet["heightCm"]),
+                    Sex = Convert.ToUInt32(dataSet["sex"]),
+                    WeightKg = Convert.ToDouble(dataSet["weightKg"]),
+                    Z20KhzRightArmEnCode = Convert.ToUInt32(dataSet["z20KhzRightArmEnCode"]),
+                    Z20KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z20KhzLeftArmEnCode"]),
+                    Z20KhzTrunkEnCode = Convert.ToUInt32(dataSet["z20KhzTrunkEnCode"]),
+                    Z20KhzRightLegEnCode = Convert.ToUInt32(dataSet["z20KhzRightLegEnCode"]),
+                    Z20KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z20KhzLeftLegEnCode"]),
+                    Z100KhzRightArmEnCode = Convert.ToUInt32(dataSet["z100KhzRightArmEnCode"]),
+                    Z100KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z100KhzLeftArmEnCode"]),
+                    Z100KhzTrunkEnCode = Convert.ToUInt32(dataSet["z100KhzTrunkEnCode"]),
+                    Z100KhzRightLegEnCode = Convert.ToUInt32(dataSet["z100KhzRightLegEnCode"]),
+                    Z100KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z100KhzLeftLegEnCode"])
+
+                });
+            }
+            return body270aa;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Data;
+using System.Data.SQLite;
+using System.Text;
+using Common;
+using Bmb05106Models;
+using System.Collections.Generic;
+
+namespace Bmb05106DAL
+{
+    public class DbBodyComposition
+    {
+        public bool AddBodyComposition(string userid, BodyComposition bodyComposition)
+        {
+            StringBuilder strSql = new StringBuilder();
+
+            foreach (var item in bodyComposition.BodyCompositions)
+            { 
+                strSql.Clear();
+                strSql.Append("select * from sqlite_master  where name='BodyCompositionBody270' and sql like @columnPattern");
+                DataSet dataSet = SqLiteHelper.ExecuteQueryDataSet(strSql.ToString(), new SQLiteParameter("@columnPattern", "%" + item.Name + "%"));
+                if (dataSet != null)
+                { 
+                
+                    strSql.Clear();
+                    strSql.Append("alter table BodyCompositionBody270  add column \"" + item.Name.Replace("\"", "\"\"") + "\" text");
+                    SqLiteHelper.ExecuteNonQuery(strSql.ToString());
+
+                    strSql.Clear();
+                    strSql.Append("insert into BodyCompositionBody270 (");
+                    strSql.Append(item.Name.ToString());
+                }
+            }
+
+            return true;
+        }
+
+        public DataSet GetBody270InfoList(string strWhere)
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,phase50KHz ");
+            strSql.Append(" from Body270Info ");
+            if (strWhere.Trim() != "")
+            {
+                strSql.Append(" where " + strWhere);
+            }
+            return SqLiteHelper.ExecuteQueryDataSet(strSql.ToString());
+        }
+        public List<Body270Info> GetBody270InfoList()
+        {
+            StringBuilder strSql = new StringBuilder();
+            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,z100KhzLeftLegEnCode, phase50KHz ");
+            strSql.Append(" from Body270Info ");
+            SQLiteDataReader dataSet = SqLiteHelper.ExecuteReader(strSql.ToString());
+            List<Body270Info> body270aa = new List<Body270Info>();
+            while (dataSet.Read())
+            {
+                body270aa.Add(new Body270Info()
+                {
+                    UserId = (String)dataSet["userId"],
+                    Phase50KHz = (double)dataSet["phase50KHz"],
+                    Age = Convert.ToUInt32(dataSet["age"]),
+                    HeightCm = Convert.ToUInt32(dataSet["heightCm"]),
+                    Sex = Convert.ToUInt32(dataSet["sex"]),
+                    WeightKg = Convert.ToDouble(dataSet["weightKg"]),
+                    Z20KhzRightArmEnCode = Convert.ToUInt32(dataSet["z20KhzRightArmEnCode"]),
+                    Z20KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z20KhzLeftArmEnCode"]),
+                    Z20KhzTrunkEnCode = Convert.ToUInt32(dataSet["z20KhzTrunkEnCode"]),
+                    Z20KhzRightLegEnCode = Convert.ToUInt32(dataSet["z20KhzRightLegEnCode"]),
+                    Z20KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z20KhzLeftLegEnCode"]),
+                    Z100KhzRightArmEnCode = Convert.ToUInt32(dataSet["z100KhzRightArmEnCode"]),
+                    Z100KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z100KhzLeftArmEnCode"]),
+                    Z100KhzTrunkEnCode = Convert.ToUInt32(dataSet["z100KhzTrunkEnCode"]),
+                    Z100KhzRightLegEnCode = Convert.ToUInt32(dataSet["z100KhzRightLegEnCode"]),
+                    Z100KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z100KhzLeftLegEnCode"])
+
+                });
+            }
+            return body270aa;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using RestSharp;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Bmb05106Models;
+using Common;
+
+namespace Bmb05106DAL
+{
+    public class WebBody120
+    {
+        /// <summary>
+        /// 计算体成分
+        /// </summary>
+        /// <param name="body120Info"></param>
+        public BodyComposition GetBia(Body120Info body120Info, String clientUser = "BMH05106AP", String accessKey = "YOUR_ACCESS_KEY", String accessSecret = "YOUR_ACCESS_SECRET")
+        {
+            body120Info.Age = 34;
+            body120Info.HeightCm = 178;
+            body120Info.Sex = 1;
+            body120Info.WeightKg = 78.0F;
+            body120Info.ZLeftBodyEnCode = 235600;
+            body120Info.ZLeftArmEnCode = 2323523;
+            body120Info.ZLeftLegEnCode = 2323523;
+            body120Info.ZRightArmEnCode = 2323523;
+            body120Info.ZRightLegEnCode = 2323523;
+            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            long timestamp = (long)(DateTime.Now - startTime).TotalSeconds;
+
+            try
+            {
+                Dictionary<string, string> paramSr = new Dictionary<string, string> { {"clientUser", clientUser },
+                                                                           {"age", body120Info.Age.ToString()},
+                                                                           {"heightCm", body120Info.HeightCm.ToString() },
+                                                                           {"sex", body120Info.Sex.ToString() },
+                                                                           {"weightKg", body120Info.WeightKg.ToString("F2") },
+                                                                           {"z20KhzRightArmEnCode", body120Info.ZLeftBodyEnCode.ToString() },
+                                                                           {"z20KhzLeftArmEnCode", body120Info.ZLeftArmEnCode.ToString() },
+                                                                           {"z20KhzTrunkEnCode", body120Info.ZLeftLegEnCode.ToString() },
+                                                                           {"z20KhzRightLegEnCode", body120Info.ZRightArmEnCode.ToString() },
+                                                                           {"z20KhzLeftLegEnCode", body120Info.ZRightLegEnCode.ToString() },
+                                                                          };
+                string src = Sign.GetParamSrc(paramSr);
+                Console.WriteLine(src);
+                String sign = src + "&timestamp=" + timestamp.ToString() + "&accessSecret=" + accessSecret;
+                if (!string.IsNullOrEmpty(sign))
+                {
+                    sign = Sign.GetMd5(sign);
+                }
+                Console.WriteLine(sign);
+
+                RestClient client = new RestClient("https://www.openapi.e-besthealth.com/bia/body120");
+                client.Timeout = -1;
+                RestRequest request = new RestRequest(Method.POST);
+                request.AddHeader("AccessKey", accessKey);
+                request.AddHeader("Timestamp", timestamp.ToString());
+                request.AddHeader("Sign", sign);
+                request.AddHeader("Content-Type", "application/json");
+                request.AddJsonBody(paramSr);
+                IRestResponse response = client.Execute(request);
+                var responseObj = JsonConvert.DeserializeObject<BodyComposition>(response.Content);
+                Console.WriteLine(response.Content);
+                return responseObj;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                throw;
+            }
+
+        }
+    }
+}
