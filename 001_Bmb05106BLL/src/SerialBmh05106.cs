@@ -534,12 +534,12 @@ namespace Bmb05106BLL
                     #region BMH05108_Body270
                     case 0xD0:                    
 
-                            // Byte 4 is the error type. Fields are only decoded when it is OK, but
-                            // the update event below is raised either way, carrying the previous
-                            // values.
+                            // Byte 4 is the error type. Fields are only decoded when it is
+                            // ERROR_TYPE_NONE, but the update event below is raised either way,
+                            // carrying the previous values.
                             bmh05108_Body270.errorType = (Bh1ErrorType)dealDataBuf[4];
 
-                            if (bmh05108_Body270.errorType == Bh1ErrorType.OK)
+                            if (bmh05108_Body270.errorType == Bh1ErrorType.ERROR_TYPE_NONE)
                         {
       
                             // Byte 3 picks which block of results this frame carries. Each pair of
@@ -716,7 +716,7 @@ namespace Bmb05106BLL
 
                             bmh05108_TwoLegs.errorType = (Bh1ErrorType)dealDataBuf[4];
 
-                        if (bmh05108_TwoLegs.errorType == Bh1ErrorType.OK)
+                        if (bmh05108_TwoLegs.errorType == Bh1ErrorType.ERROR_TYPE_NONE)
                         {
                             // Only sub-type 0x11 is decoded. The layout mixes single-byte and
                             // 16-bit fields, so iCnt must advance exactly as written for later
@@ -788,7 +788,7 @@ namespace Bmb05106BLL
 
                             bmh05108_TwoArms.errorType = (Bh1ErrorType)dealDataBuf[4];
 
-                        if (bmh05108_TwoArms.errorType == Bh1ErrorType.OK)
+                        if (bmh05108_TwoArms.errorType == Bh1ErrorType.ERROR_TYPE_NONE)
                         {
                             // Same layout as the 0xD1 decode above, stored in bmh05108_TwoArms.
                             if (dealDataBuf[3] == 0x11)

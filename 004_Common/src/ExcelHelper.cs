@@ -1,10 +1,9 @@
 /*
  * Writes either a DataTable, or a pair of integer lists with a line chart, into one worksheet of
  * an .xlsx file, and reads cells or whole sheets back as text. Both writers take the same path:
- * they set the EPPlus license context, load any workbook already at the path, replace the named
- * sheet, fill the cells, apply the shared sheet style and save over the file. AddChart and
- * ExcelSheetStyle are called only by the writers. The reading helpers work on their own and turn
- * every cell value into a string.
+ * they load any workbook already at the path, replace the named sheet, fill the cells, apply the
+ * shared sheet style and save over the file. AddChart and ExcelSheetStyle are called only by the
+ * writers. The reading helpers work on their own and turn every cell value into a string.
  */
 using System;
 using System.Collections.Generic;
@@ -25,9 +24,6 @@ namespace Common
         /// </summary>
         public static void WriteExcel_Table(DataTable dataTable, string sheetName, string path)
         {
-            // EPPlus requires the license context to be set before a package is created, so it is
-            // set first.
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             // Loading from the path keeps the other sheets of an existing workbook; only the sheet
             // with this name is dropped and rebuilt.
             var objPackage = new ExcelPackage(new FileInfo(path));
@@ -81,7 +77,6 @@ namespace Common
             // Nothing is written, and the file is not touched, when either list is empty or the
             // two lengths differ.
             if (dataX.Count == 0 || dataY.Count == 0 || dataX.Count != dataY.Count) return;
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             var objPackage = new ExcelPackage(new FileInfo(path));
             if (objPackage.Workbook.Worksheets[sheetName] != null)
             {
