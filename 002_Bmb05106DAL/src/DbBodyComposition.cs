@@ -5,6 +5,7 @@ using System.Text;
 using Common;
 using Bmb05106Models;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Bmb05106DAL
 {
@@ -25,14 +26,27 @@ namespace Bmb05106DAL
                     strSql.Clear();
                     strSql.Append("alter table BodyCompositionBody270  add column \"" + item.Name.Replace("\"", "\"\"") + "\" text");
                     SqLiteHelper.ExecuteNonQuery(strSql.ToString());
-
-                    strSql.Clear();
-                    strSql.Append("insert into BodyCompositionBody270 (");
-                    strSql.Append(item.Name.ToString());
                 }
             }
 
-            return true;
+            strSql.Clear();
+            strSql.Append("insert into BodyCompositionBody270 (userId");
+            var parameters = new List<SQLiteParameter> { new SQLiteParameter("@userId", userid) };
+            for (int i = 0; i < bodyComposition.BodyCompositions.Count; i++)
+            {
+                strSql.Append(", \"" + bodyComposition.BodyCompositions[i].Name.Replace("\"", "\"\"") + "\"");
+                parameters.Add(new SQLiteParameter("@value" + i, bodyComposition.BodyCompositions[i].Value));
+            }
+            strSql.Append(") values (" + string.Join(", ", parameters.Select(p => p.ParameterName)) + ")");
+            int rows = SqLiteHelper.ExecuteNonQuery(strSql.ToString(), parameters.ToArray());
+            if (rows == 1)
+            {
+                return true;
+            }
+            else
+            {
+                return false;
+            }
         }
 
         public DataSet GetBody270InfoList(string strWhere)

@@ -15,10 +15,11 @@ namespace Common
     public static class SqLiteHelper
     {
         /// <summary>
-        /// The file path is relative to the process's current directory. FailIfMissing=false lets
-        /// SQLite create the file when it is absent, and Pooling reuses closed connections.
+        /// The file path is relative to the process's current directory; the forward slash works on
+        /// Windows and Mono alike. FailIfMissing=false lets SQLite create the file when it is
+        /// absent, and Pooling reuses closed connections.
         /// </summary>
-        public static string connectionString = "Data Source=data\\dbBHM05106.db;Pooling=true;FailIfMissing=false";
+        public static string connectionString = "Data Source=data/dbBHM05106.db;Pooling=true;FailIfMissing=false";
 
         /// <summary>
         /// Opens the connection if needed and resets the command's text, type, 30-second timeout
