@@ -15,15 +15,6 @@ namespace Bmb05106DAL
         /// <param name="body120Info"></param>
         public BodyComposition GetBia(Body120Info body120Info, String clientUser = "BMH05106AP", String accessKey = "YOUR_ACCESS_KEY", String accessSecret = "YOUR_ACCESS_SECRET")
         {
-            body120Info.Age = 34;
-            body120Info.HeightCm = 178;
-            body120Info.Sex = 1;
-            body120Info.WeightKg = 78.0F;
-            body120Info.ZLeftBodyEnCode = 235600;
-            body120Info.ZLeftArmEnCode = 2323523;
-            body120Info.ZLeftLegEnCode = 2323523;
-            body120Info.ZRightArmEnCode = 2323523;
-            body120Info.ZRightLegEnCode = 2323523;
             DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             long timestamp = (long)(DateTime.Now - startTime).TotalSeconds;
 
@@ -49,7 +40,7 @@ namespace Bmb05106DAL
                 }
                 Console.WriteLine(sign);
 
-                RestClient client = new RestClient("https://www.openapi.e-besthealth.com/bia/body120");
+                RestClient client = new RestClient(WebApiConfig.baseAddress + "body120");
                 client.Timeout = -1;
                 RestRequest request = new RestRequest(Method.POST);
                 request.AddHeader("AccessKey", accessKey);

@@ -15,20 +15,6 @@ namespace Bmb05106DAL
         /// <param name="body220Info"></param>
         public BodyComposition GetBia(Body220Info body220Info, String clientUser = "BMH05106AP", String accessKey = "YOUR_ACCESS_KEY", String accessSecret = "YOUR_ACCESS_SECRET")
         {
-            body220Info.Age = 34;
-            body220Info.HeightCm = 178;
-            body220Info.Sex = 1;
-            body220Info.WeightKg = 78F;
-            body220Info.Z20KhzRightArmEnCode = 2433844368;
-            body220Info.Z20KhzLeftArmEnCode = 3781622117;
-            body220Info.Z20KhzTrunkEnCode = 1349958013;
-            body220Info.Z20KhzRightLegEnCode = 1365295937;
-            body220Info.Z20KhzLeftLegEnCode = 1903359127;
-            body220Info.Z100KhzRightArmEnCode = 2447381468;
-            body220Info.Z100KhzLeftArmEnCode = 1909750593;
-            body220Info.Z100KhzTrunkEnCode = 2954962439;
-            body220Info.Z100KhzRightLegEnCode = 4036701847;
-            body220Info.Z100KhzLeftLegEnCode = 2421978775;
             DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             long timestamp = (long)(DateTime.Now - startTime).TotalSeconds;
 
@@ -60,7 +46,7 @@ namespace Bmb05106DAL
                 }
                 Console.WriteLine(sign);
 
-                RestClient client = new RestClient("https://www.openapi.e-besthealth.com/bia/body220");
+                RestClient client = new RestClient(WebApiConfig.baseAddress + "body220");
                 client.Timeout = -1;
                 RestRequest request = new RestRequest(Method.POST);
                 request.AddHeader("AccessKey", accessKey);

@@ -46,7 +46,7 @@ namespace Bmb05106DAL
                 }
                 Console.WriteLine(sign);
 
-                RestClient client = new RestClient("https://www.openapi.e-besthealth.com/bia/v2/body270");
+                RestClient client = new RestClient(WebApiConfig.baseAddress + "v2/body270");
                 client.Timeout = -1;
                 RestRequest request = new RestRequest(Method.POST);
                 request.AddHeader("AccessKey", accessKey);

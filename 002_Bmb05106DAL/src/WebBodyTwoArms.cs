@@ -37,7 +37,7 @@ namespace Bmb05106DAL
                 }
                 Console.WriteLine(sign);
 
-                RestClient client = new RestClient("https://www.openapi.e-besthealth.com/bia/twoArms");
+                RestClient client = new RestClient(WebApiConfig.baseAddress + "twoArms");
                 client.Timeout = -1;
                 RestRequest request = new RestRequest(Method.POST);
                 request.AddHeader("AccessKey", accessKey);
