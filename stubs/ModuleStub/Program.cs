@@ -146,11 +146,14 @@ namespace ModuleStub
                 .Put(2, weight * 100 / Math.Max(1, idealWeight), 90, 110, bmi, 185, 240, fatRate, 100, 200,
                     370 + 21 * freeMass / 10, 1200, 1800, (370 + 21 * freeMass / 10) * 13 / 10, idealWeight, idealWeight,
                     idealWeight - weight, 0, idealWeight - weight, fatRate * 7 / 10, 70, 140).ToArray());
-            Send(0xD0, new List<byte> { 0x44, error }.Put(2, new[] { 20, 25, 26, 40, 60, 55, 70, 30 }.Select(m => m * weight / 100).ToArray()).ToArray());
+            Send(0xD0, new List<byte> { 0x44, error }.Put(2, Exercise(weight)).ToArray());
             Send(0xD0, new List<byte> { 0x55, error }
                 .Put(1, shares.Select(s => fatRate < 100 ? 1 : fatRate > 250 ? 3 : 2).ToArray())
                 .Put(1, shares.Select(s => muscle * 100 / weight < 70 ? 1 : 2).ToArray()).Put(1, 2, 2, 2, 2, 2, 2).ToArray());
         }
+
+        /// <summary>The eight exercise figures, in the frame's order, for the weight in 0.1 kg.</summary>
+        private static int[] Exercise(int weight) => new[] { 20, 25, 26, 40, 60, 55, 70, 30 }.Select(m => m * weight / 100).ToArray();
 
         private static void TwoLimbs(byte[] f)
         {
@@ -169,7 +172,7 @@ namespace ModuleStub
                 .Put(2, 22 * height * height / 1000, 600 - fatRate / 3, 500, 650).Put(1, fatRate / 30, 1, 9)
                 .Put(2, muscle * 57 / 100).Put(1, 2).Put(2, 300).Put(2, 180).Put(1, 160, 200)
                 .Put(2, muscle * 1000 / weight, muscle, muscle * 9 / 10, muscle * 11 / 10)
-                .Put(2, new[] { 20, 25, 26, 40, 60, 55, 70, 30 }.Select(m => m * weight / 100).ToArray()).ToArray());
+                .Put(2, Exercise(weight)).ToArray());
         }
     }
 }
