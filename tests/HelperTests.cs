@@ -28,6 +28,7 @@ namespace Bmb05106Tests
             ExcelHelper.WriteExcel_Table(table, "data", path); // the sheet is replaced, not doubled
 
             Assert.Equal("weight", new ExcelHelper().ReadExcel(path, 2, 1));
+            Assert.Equal("", new ExcelHelper().ReadExcel(path, 5, 5));
             using (var package = new ExcelPackage(new FileInfo(path)))
             {
                 Assert.Equal(1, package.Workbook.Worksheets.Count);

@@ -61,11 +61,17 @@ namespace Common
             // FileMode.Create creates or truncates the file, and SaveAs writes the whole package,
             // including the untouched sheets, back to the same path.
             var file = new FileStream(path, FileMode.Create);
-            objPackage.SaveAs(file);
-            file.Close();
-            file.Dispose();
-            excelWorksheet.Dispose();
-            objPackage.Dispose();
+            try
+            {
+                objPackage.SaveAs(file);
+            }
+            finally
+            {
+                file.Close();
+                file.Dispose();
+                excelWorksheet.Dispose();
+                objPackage.Dispose();
+            }
             GC.Collect();
         }
 
@@ -102,16 +108,22 @@ namespace Common
             var xAddr = excelWorksheet.Cells[2, 1, dataX.Count + 1, 1];
             var yAddr = excelWorksheet.Cells[2, 2, dataX.Count + 1, 2];
             // The y values are plotted against the x values as one line series, whose name is read
-            // from cell A1 (the xName header).
-            excelChart.Series.Add(yAddr, xAddr).HeaderAddress = excelWorksheet.Cells[1, 1];
+            // from cell B1 (the yName header).
+            excelChart.Series.Add(yAddr, xAddr).HeaderAddress = excelWorksheet.Cells[1, 2];
 
             ExcelSheetStyle(ref excelWorksheet);
             var file = new FileStream(path, FileMode.Create);
-            objPackage.SaveAs(file);
-            file.Close();
-            file.Dispose();
-            excelWorksheet.Dispose();
-            objPackage.Dispose();
+            try
+            {
+                objPackage.SaveAs(file);
+            }
+            finally
+            {
+                file.Close();
+                file.Dispose();
+                excelWorksheet.Dispose();
+                objPackage.Dispose();
+            }
             GC.Collect();
         }
 
@@ -194,7 +206,7 @@ namespace Common
             {
                 //excel的第1个工作簿
                 var str = objPackage.Workbook.Worksheets[1].Cells[row, column].Value;
-                return str.ToString();
+                return GetString(str);
             }
         }
 

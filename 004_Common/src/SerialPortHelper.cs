@@ -125,7 +125,14 @@ namespace Common
                 return;
             }
 
-            serialPort.DiscardInBuffer(); //丢弃来自串口驱动程序的接收缓冲区的数据
+            try
+            {
+                serialPort.DiscardInBuffer(); //丢弃来自串口驱动程序的接收缓冲区的数据
+            }
+            catch (InvalidOperationException)
+            {
+                // The port is already closed, so there is no buffer left to discard.
+            }
         }
 
         /// <summary>

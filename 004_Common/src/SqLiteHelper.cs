@@ -24,8 +24,8 @@ namespace Common
         /// <summary>
         /// Opens the connection if needed and resets the command's text, type, 30-second timeout
         /// and parameters. Only each parameter's name and value are copied, so a DbType set on the
-        /// caller's parameter is not carried over. Any exception here is swallowed, so a failed
-        /// open shows up later, when the command runs.
+        /// caller's parameter is not carried over. Any exception here, such as a failed open, is
+        /// passed on to the caller.
         /// </summary>
         private static void PrepareCommand(SQLiteCommand cmd, SQLiteConnection conn, string sqlStr, params SQLiteParameter[] parameters)
         {
@@ -48,6 +48,7 @@ namespace Common
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -79,18 +80,20 @@ namespace Common
         public static SQLiteDataReader ExecuteReader(string sqlStr, params SQLiteParameter[] parameters)
         {
             // The connection is not wrapped in using, so the returned reader can still be read
-            // after the method returns; the caller disposes the reader.
+            // after the method returns; disposing the reader closes the connection.
             var conn = new SQLiteConnection(connectionString);
             var cmd = new SQLiteCommand();
             try
             {
                 PrepareCommand(cmd, conn, sqlStr, parameters);
-                var sqLiteDataReader = cmd.ExecuteReader();
+                var sqLiteDataReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 cmd.Parameters.Clear();
                 return sqLiteDataReader;
             }
             catch (SQLiteException e)
             {
+                cmd.Dispose();
+                conn.Dispose();
                 // Only the message survives; the SQLite error code and the inner exception are
                 // dropped.
                 throw new Exception(e.Message);
