@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Bmb05106BLL;
 using Bmb05106DAL;
 using Bmb05106Models;
@@ -15,9 +18,10 @@ namespace Bmb05106Tests
     /// <summary>Each test runs on a fresh copy of the shipped database.</summary>
     public class DatabaseTests
     {
+        private readonly string copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+
         public DatabaseTests()
         {
-            var copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "dbBHM05106.db"), copy);
             SqLiteHelper.connectionString = "Data Source=" + copy + ";Pooling=true;FailIfMissing=false";
         }
@@ -33,7 +37,10 @@ namespace Bmb05106Tests
         public void Body270Info_AddListFilterDelete()
         {
             var bll = new Body270InfoBll();
-            Assert.True(bll.AddBody270Info(Info("u1", 70.5)));
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE"); // decimal comma
+            try { Assert.True(bll.AddBody270Info(Info("u1", 70.5))); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             Assert.True(bll.AddBody270Info(Info("u2", 80)));
             Assert.True(bll.AddBody270Info(Info("u3", 90)));
 
@@ -46,6 +53,7 @@ namespace Bmb05106Tests
             var table = bll.GetBody270InfoDataSet().Tables[0];
             Assert.Equal(3, table.Rows.Count);
             Assert.NotEqual(DBNull.Value, table.Rows[0]["date"]);
+            Assert.Equal(10L, table.Rows[0]["z100KhzLeftLegEnCode"]);
 
             Assert.True(bll.DelBody270Info("u2"));
             Assert.False(bll.DelBody270Info("nobody"));
@@ -67,7 +75,7 @@ namespace Bmb05106Tests
             var bll = new BodyCompositionBll();
             Assert.True(bll.AddBodyComposition("u1", Composition("weight", "70.5", "body \"fat\"", "12.1")));
             Assert.True(bll.AddBodyComposition("u1", Composition("weight", "71", "body \"fat\"", "12.3")));
-            Assert.True(bll.AddBodyComposition("u2", Composition("weight", "60", "bmi", "20.1")));
+            Assert.True(bll.AddBodyComposition("u2", Composition("weight", "60", "bmi", "20.1", "body", "9"))); // "body" lies inside "body \"fat\""
 
             var rows = SqLiteHelper.ExecuteQueryDataTable("select * from BodyCompositionBody270 order by id").Rows;
             Assert.Equal(3, rows.Count);
@@ -76,6 +84,7 @@ namespace Bmb05106Tests
             Assert.Equal(DBNull.Value, rows[2]["body \"fat\""]);
             Assert.Equal("20.1", rows[2]["bmi"]);
             Assert.Equal("u2", rows[2]["userId"]);
+            Assert.Equal("9", rows[2]["body"]);
 
             SqLiteHelper.ExecuteNonQuery("drop table BodyCompositionBody270");
             Assert.False(bll.AddBodyComposition("u1", Composition("weight", "70")));
@@ -90,6 +99,20 @@ namespace Bmb05106Tests
             Assert.Equal(new[] { "u1", "u2" }, db.GetBody270InfoList().Select(i => i.UserId));
             var set = db.GetBody270InfoList("userId = 'u2'");
             Assert.Equal("u2", set.Tables[0].Rows.Cast<DataRow>().Single()["userId"]);
+            Assert.Equal(10L, set.Tables[0].Rows[0]["z100KhzLeftLegEnCode"]);
+        }
+
+        [Fact]
+        public void Readers_CloseTheirConnection()
+        {
+            SqLiteHelper.connectionString = SqLiteHelper.connectionString.Replace("Pooling=true", "Pooling=false");
+            new Body270InfoBll().AddBody270Info(Info("u1", 70));
+            Assert.Single(new Body270InfoBll().GetBody270Infos("userId = 'u1'"));
+            Assert.Single(new DbBodyComposition().GetBody270InfoList());
+            Assert.Throws<Exception>(() => SqLiteHelper.ExecuteReader("select * from missing"));
+            // The files this process holds open, as /proc lists them.
+            var ls = Process.Start(new ProcessStartInfo("ls", "-l /proc/" + Process.GetCurrentProcess().Id + "/fd") { RedirectStandardOutput = true, UseShellExecute = false });
+            Assert.DoesNotContain(copy, ls.StandardOutput.ReadToEnd());
         }
 
         [Fact]

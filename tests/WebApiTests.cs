@@ -1,5 +1,11 @@
 using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using Bmb05106BLL;
 using Bmb05106DAL;
 using Bmb05106Models;
@@ -62,6 +68,35 @@ namespace Bmb05106Tests
             Assert.Equal("19.5", c.BodyCompositions[1].Value);
             Assert.Equal("13.9", d.BodyCompositions[1].Value);
             Assert.Equal(new[] { "66.8", "86.6" }, d.BodyCompositions[0].Stand);
+        }
+
+        [Fact]
+        public void Body120_ReadingsSentUnderTheirKeys_WeightWithDecimalPoint()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            var listener = new HttpListener(); // takes the one request and keeps its body
+            listener.Prefixes.Add(address);
+            listener.Start();
+            var body = Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                string json;
+                using (var reader = new StreamReader(context.Request.InputStream)) json = reader.ReadToEnd();
+                context.Response.Close();
+                return json;
+            });
+            WebApiConfig.baseAddress = address;
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE"); // decimal comma
+            try
+            {
+                new WebBody120().GetBia(new Body120Info { WeightKg = 70.5f, ZLeftBodyEnCode = 1, ZLeftArmEnCode = 2, ZLeftLegEnCode = 3, ZRightArmEnCode = 4, ZRightLegEnCode = 5 });
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; listener.Close(); }
+            Assert.Contains("\"weightKg\":\"70.50\",\"z20KhzRightArmEnCode\":\"4\",\"z20KhzLeftArmEnCode\":\"2\",\"z20KhzTrunkEnCode\":\"1\",\"z20KhzRightLegEnCode\":\"5\",\"z20KhzLeftLegEnCode\":\"3\"", body.Result);
         }
 
         [Fact]

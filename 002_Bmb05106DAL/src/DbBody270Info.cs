@@ -20,12 +20,13 @@ namespace Bmb05106DAL
             strSql.Append("z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode, z100KhzLeftLegEnCode, ");
             strSql.Append("phase50KHz");
             strSql.Append(") values (");
-            strSql.Append($"@userId,{body270Info.Age},{body270Info.HeightCm},{body270Info.Sex},{body270Info.WeightKg},");
+            strSql.Append($"@userId,{body270Info.Age},{body270Info.HeightCm},{body270Info.Sex},@weightKg,");
             strSql.Append($"{body270Info.Z20KhzRightArmEnCode},{body270Info.Z20KhzLeftArmEnCode},{body270Info.Z20KhzTrunkEnCode},{body270Info.Z20KhzRightLegEnCode},{body270Info.Z20KhzLeftLegEnCode},");
             strSql.Append($"{body270Info.Z100KhzRightArmEnCode},{body270Info.Z100KhzLeftArmEnCode},{body270Info.Z100KhzTrunkEnCode},{body270Info.Z100KhzRightLegEnCode},{body270Info.Z100KhzLeftLegEnCode},");
-            strSql.Append($"{body270Info.Phase50KHz}");
+            strSql.Append("@phase50KHz");
             strSql.Append(")");
-            int rows = SqLiteHelper.ExecuteNonQuery(strSql.ToString(), new SQLiteParameter("@userId", body270Info.UserId));
+            int rows = SqLiteHelper.ExecuteNonQuery(strSql.ToString(), new SQLiteParameter("@userId", body270Info.UserId),
+                new SQLiteParameter("@weightKg", body270Info.WeightKg), new SQLiteParameter("@phase50KHz", body270Info.Phase50KHz));
             if (rows == 1)
             {
                 return true;
@@ -66,7 +67,7 @@ namespace Bmb05106DAL
         public DataSet GetBody270InfoDataSet(string strWhere)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,phase50KHz ");
+            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,z100KhzLeftLegEnCode, phase50KHz ");
             strSql.Append(" from Body270Info ");
             if (strWhere.Trim() != "")
             {
@@ -105,6 +106,7 @@ namespace Bmb05106DAL
 
                 });
             }
+            dataSet.Close();
             return body270aa;
         }
         public List<Body270Info> GetBody270InfoList(string strWhere)
@@ -141,6 +143,7 @@ namespace Bmb05106DAL
 
                 });
             }
+            dataSet.Close();
             return body270aa;
         }
     }

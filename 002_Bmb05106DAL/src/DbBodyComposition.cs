@@ -19,8 +19,8 @@ namespace Bmb05106DAL
             { 
                 strSql.Clear();
                 strSql.Append("select * from sqlite_master  where name='BodyCompositionBody270' and sql like @columnPattern");
-                DataSet dataSet = SqLiteHelper.ExecuteQueryDataSet(strSql.ToString(), new SQLiteParameter("@columnPattern", "%" + item.Name + "%"));
-                if (dataSet != null)
+                DataSet dataSet = SqLiteHelper.ExecuteQueryDataSet(strSql.ToString(), new SQLiteParameter("@columnPattern", "%\"" + item.Name.Replace("\"", "\"\"") + "\"%"));
+                if (dataSet != null && dataSet.Tables.Count > 0 && dataSet.Tables[0].Rows.Count == 0)
                 { 
                 
                     strSql.Clear();
@@ -52,7 +52,7 @@ namespace Bmb05106DAL
         public DataSet GetBody270InfoList(string strWhere)
         {
             StringBuilder strSql = new StringBuilder();
-            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,phase50KHz ");
+            strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,z100KhzLeftLegEnCode, phase50KHz ");
             strSql.Append(" from Body270Info ");
             if (strWhere.Trim() != "")
             {
@@ -90,6 +90,7 @@ namespace Bmb05106DAL
 
                 });
             }
+            dataSet.Close();
             return body270aa;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RestSharp;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -24,12 +25,12 @@ namespace Bmb05106DAL
                                                                            {"age", body120Info.Age.ToString()},
                                                                            {"heightCm", body120Info.HeightCm.ToString() },
                                                                            {"sex", body120Info.Sex.ToString() },
-                                                                           {"weightKg", body120Info.WeightKg.ToString("F2") },
-                                                                           {"z20KhzRightArmEnCode", body120Info.ZLeftBodyEnCode.ToString() },
+                                                                           {"weightKg", body120Info.WeightKg.ToString("F2", CultureInfo.InvariantCulture) },
+                                                                           {"z20KhzRightArmEnCode", body120Info.ZRightArmEnCode.ToString() },
                                                                            {"z20KhzLeftArmEnCode", body120Info.ZLeftArmEnCode.ToString() },
-                                                                           {"z20KhzTrunkEnCode", body120Info.ZLeftLegEnCode.ToString() },
-                                                                           {"z20KhzRightLegEnCode", body120Info.ZRightArmEnCode.ToString() },
-                                                                           {"z20KhzLeftLegEnCode", body120Info.ZRightLegEnCode.ToString() },
+                                                                           {"z20KhzTrunkEnCode", body120Info.ZLeftBodyEnCode.ToString() },
+                                                                           {"z20KhzRightLegEnCode", body120Info.ZRightLegEnCode.ToString() },
+                                                                           {"z20KhzLeftLegEnCode", body120Info.ZLeftLegEnCode.ToString() },
                                                                           };
                 string src = Sign.GetParamSrc(paramSr);
                 Console.WriteLine(src);

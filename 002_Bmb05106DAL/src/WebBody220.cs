@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RestSharp;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -25,7 +26,7 @@ namespace Bmb05106DAL
                     {"age", body220Info.Age.ToString()},
                     {"heightCm", body220Info.HeightCm.ToString() },
                     {"sex", body220Info.Sex.ToString() },
-                    {"weightKg", body220Info.WeightKg.ToString("F2") },
+                    {"weightKg", body220Info.WeightKg.ToString("F2", CultureInfo.InvariantCulture) },
                     {"z20KhzRightArmEnCode", body220Info.Z20KhzRightArmEnCode.ToString() },
                     {"z20KhzLeftArmEnCode", body220Info.Z20KhzLeftArmEnCode.ToString() },
                     {"z20KhzTrunkEnCode", body220Info.Z20KhzTrunkEnCode.ToString() },

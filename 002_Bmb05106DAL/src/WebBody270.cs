@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RestSharp;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -25,7 +26,7 @@ namespace Bmb05106DAL
                     {"age", body270Info.Age.ToString()},
                     {"heightCm", body270Info.HeightCm.ToString() },
                     {"sex", body270Info.Sex.ToString() },
-                    {"weightKg", body270Info.WeightKg.ToString("F2") },
+                    {"weightKg", body270Info.WeightKg.ToString("F2", CultureInfo.InvariantCulture) },
                     {"z20KhzRightArmEnCode", body270Info.Z20KhzRightArmEnCode.ToString() },
                     {"z20KhzLeftArmEnCode", body270Info.Z20KhzLeftArmEnCode.ToString() },
                     {"z20KhzTrunkEnCode", body270Info.Z20KhzTrunkEnCode.ToString() },

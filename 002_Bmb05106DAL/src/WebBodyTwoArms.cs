@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RestSharp;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -25,7 +26,7 @@ namespace Bmb05106DAL
                                                                            { "peopleType", "0" },
                                                                            {"heightCm", bodyTwoArmsInfo.HeightCm.ToString() },
                                                                            {"sex", bodyTwoArmsInfo.Sex.ToString() },
-                                                                           {"weightKg", bodyTwoArmsInfo.WeightKg.ToString("F2") },
+                                                                           {"weightKg", bodyTwoArmsInfo.WeightKg.ToString("F2", CultureInfo.InvariantCulture) },
                                                                            {"zTwoArmsEnCode", bodyTwoArmsInfo.ZTwoArmsEnCode.ToString() },
                                                                           };
                 string src = Sign.GetParamSrc(paramSr);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RestSharp;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -25,7 +26,7 @@ namespace Bmb05106DAL
                                                                            { "peopleType", "0" },
                                                                            {"heightCm", bodyTwoLegsInfo.HeightCm.ToString() },
                                                                            {"sex", bodyTwoLegsInfo.Sex.ToString() },
-                                                                           {"weightKg", bodyTwoLegsInfo.WeightKg.ToString("F2") },
+                                                                           {"weightKg", bodyTwoLegsInfo.WeightKg.ToString("F2", CultureInfo.InvariantCulture) },
                                                                            {"zTwoLegsEnCode", bodyTwoLegsInfo.ZTwoLegsEnCode.ToString() },
                                                                           };
                 string src = Sign.GetParamSrc(paramSr);
