@@ -68,7 +68,7 @@ namespace Bmb05106Tests
         {
             module.ProtocolAnalysis(Weight(0xC3, 0xFF, 0xFF), 0);
             Assert.Equal(WeightStatusEnum.Cal3, module.weightStatus.status);
-            Assert.Equal(-65535, module.weightStatus.currentWeightKg);
+            Assert.Equal(-1, module.weightStatus.currentWeightKg);
             module.ProtocolAnalysis(Weight(0x21, 0x00, 0x01), 9); // decoded, no event for module 9
             Assert.Equal(WeightStatusEnum.NoLoad, module.weightStatus.status);
             Assert.Equal(256, module.weightStatus.stableWeightKg);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO.Ports;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Bmb05106BLL;
@@ -53,6 +55,10 @@ namespace Bmb05106Tests
             port.WriteBuf(new byte[] { 0x55, 0x06, 0xB0, 0x02, 0x04, 0xEF });
             Assert.True(done.Wait(5000));
             Assert.Equal(new byte[] { 0xAA, 0x06, 0xB0, 0x02, 0x04, 0x9A }, received);
+            // The runtime can still raise DataReceived just after the port has been closed.
+            port.Disconnect();
+            var raise = typeof(SerialPort).GetMethod("OnDataReceived", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SerialDataReceivedEventArgs) }, null);
+            raise.Invoke(port.serialPort, new[] { Activator.CreateInstance(typeof(SerialDataReceivedEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { SerialData.Chars }, null) });
             Assert.False(new SerialPortHelper().Connect("/dev/null/none"));
         }
 
@@ -65,10 +71,17 @@ namespace Bmb05106Tests
             Assert.Contains(module.Logs, l => l.Contains("Set Weight Mode Ok"));
 
             var silent = new SerialBmh05106();
+            var lastSend = new SerialBmh05106(); // its echo comes only after the fifth and last send
             var silentPort = new SerialPortHelper();
             Assert.True(silentPort.Connect(Environment.GetEnvironmentVariable("BMB_SILENT_PORT")));
-            await silent.SetWeightMode(silentPort, WeightModes.Tare);
+            var silentDone = silent.SetWeightMode(silentPort, WeightModes.Tare);
+            var lastSendDone = lastSend.SetWeightMode(silentPort, WeightModes.Tare);
+            while (lastSend.Logs.ToArray().Count(l => l != null && l.Contains("Tx")) < 5) Thread.Sleep(10);
+            lastSend.ProtocolAnalysis(new byte[] { 0xAA, 0x05, 0xA0, 0x00, 0xB1 }, 1);
+            await silentDone;
+            await lastSendDone;
             silentPort.Disconnect();
+            Assert.Equal(ComResultEnum.Pass, lastSend.ComResult);
             Assert.Equal(ComResultEnum.Fail, silent.ComResult);
             Assert.Equal(5, silent.Logs.Count(l => l.Contains("Tx")));
         }

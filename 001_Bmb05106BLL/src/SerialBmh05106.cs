@@ -272,8 +272,8 @@ namespace Bmb05106BLL
         /// Sends a frame and resends it until the receive path clears ack, or until maxReSendTimes
         /// sends have gone out. ack is set true here, and ProtocolRecursion sets the matching field
         /// false when the 0xA0 or 0xB0 reply arrives. Each send waits up to 1000 ms, polling every
-        /// 20 ms, so with the default of 5 the total wait is about 5 s. On an exception, ComResult
-        /// keeps its previous value.
+        /// 20 ms, so with the default of 5 the total wait is about 5 s. An exception, such as a
+        /// write to a closed port, gives Fail.
         /// </summary>
         private void WriteBytesWithAck(SerialPortHelper serialPort, byte[] wBytes, ref bool ack, int maxReSendTimes = 5)
         {
@@ -295,9 +295,9 @@ namespace Bmb05106BLL
                         Thread.Sleep(20);
                     } while (sw.ElapsedMilliseconds - last < 1000 && ack);
 
-                    // The count is checked after the wait but before the ack test. The fifth send
-                    // therefore ends in Fail.
-                    if (reSendTimes >= maxReSendTimes)
+                    // After the last send's wait, Fail is reported only if ack is still set, so a
+                    // reply to the last send still ends in Pass.
+                    if (ack && reSendTimes >= maxReSendTimes)
                     {
                         AddLog("数据发送无Ack，请确认硬件是否有正确运行");
                         ComResult = ComResultEnum.Fail;
@@ -311,6 +311,7 @@ namespace Bmb05106BLL
             }
             catch
             {
+                ComResult = ComResultEnum.Fail;
             }
         }
 
@@ -393,7 +394,7 @@ namespace Bmb05106BLL
             {
                 dealBufCache.RemoveRange(0, 2);
                 Console.WriteLine(@"5.protocol stop ：Byte[1] <  MinLength or > MaxLength");
-                return;
+                continue;
             }
 
             //数据够的话；
@@ -460,12 +461,12 @@ namespace Bmb05106BLL
                         // 0x10 0x27 gives 10000.
                         weightStatus.stableWeightKg = ((dealDataBuf[5] & 0xff) + ((dealDataBuf[6] & 0xff) << 8));
                         weightStatus.currentWeightKg = ((dealDataBuf[7] & 0xff) + ((dealDataBuf[8] & 0xff) << 8));
-                        // Values above 32767 are negated as they stand, not sign-extended. For
-                        // example, 0xFFFF gives -65535, not -1.
+                        // Values above 32767 are 16-bit two's complement negatives. For example,
+                        // 0xFFFF gives -1.
                         if (weightStatus.stableWeightKg > 32767)
-                            weightStatus.stableWeightKg = -1 * weightStatus.stableWeightKg;
+                            weightStatus.stableWeightKg = weightStatus.stableWeightKg - 65536;
                         if (weightStatus.currentWeightKg > 32767)
-                            weightStatus.currentWeightKg = -1 * weightStatus.currentWeightKg;
+                            weightStatus.currentWeightKg = weightStatus.currentWeightKg - 65536;
                         // A 32-bit little-endian ADC count from bytes 9 to 12.
                         weightStatus.weightKgAdc = (dealDataBuf[9] & 0xff) + ((dealDataBuf[10] & 0xff) << 8) + ((dealDataBuf[11] & 0xff) << 16) + ((dealDataBuf[12] & 0xff) << 24);
 
@@ -492,7 +493,7 @@ namespace Bmb05106BLL
                             impedanceStatus.status = ImpedanceStatusEnum.Null;
                         impedanceStatus.type = (ImpedanceType)dealDataBuf[5];
                         //BH型号
-                        if (impedanceStatus.txImMode == ImpedanceModes.Body270)
+                        if (impedanceStatus.txImMode == ImpedanceModes.Body270 && dealDataBuf.Length >= 27)
                         {
                             // Five 32-bit little-endian impedances, one per segment, from bytes 6
                             // to 25.
@@ -504,7 +505,7 @@ namespace Bmb05106BLL
                         }
 
                         //BH双脚
-                        if (impedanceStatus.txImMode == ImpedanceModes.TwoLegs)
+                        if (impedanceStatus.txImMode == ImpedanceModes.TwoLegs && dealDataBuf.Length >= 13)
                         {
                             // A 16-bit phase at bytes 6 and 7, then a 32-bit impedance at bytes 8
                             // to 11.
@@ -513,7 +514,7 @@ namespace Bmb05106BLL
                         }
 
                         //BH双手
-                        if (impedanceStatus.txImMode == ImpedanceModes.TwoArms)
+                        if (impedanceStatus.txImMode == ImpedanceModes.TwoArms && dealDataBuf.Length >= 13)
                         {
                             impedanceStatus.phase = (dealDataBuf[6] & 0xFFU) + ((dealDataBuf[7] & 0xFFU) << 8);
                             impedanceStatus.twoArms = (dealDataBuf[8] & 0xFFU) + ((dealDataBuf[9] & 0xFFU) << 8) + ((dealDataBuf[10] & 0xFFU) << 16) + ((dealDataBuf[11] & 0xFFU) << 24);                           
@@ -877,10 +878,11 @@ namespace Bmb05106BLL
         /// </summary>
         private void AddLog(string message, string type = "")
         {
-            var time0 = DateTime.Now.ToString(CultureInfo.InvariantCulture);
-            // The millisecond count is appended with no separator. For example, "…12:00:05" with 7
-            // ms becomes "…12:00:057", and with 250 ms it becomes "…12:00:05250".
-            var time = time0 + DateTime.Now.Millisecond;
+            var now = DateTime.Now;
+            var time0 = now.ToString(CultureInfo.InvariantCulture);
+            // The milliseconds of the same clock read follow a dot, padded to three digits. For
+            // example, "…12:00:05" with 7 ms becomes "…12:00:05.007".
+            var time = time0 + "." + now.Millisecond.ToString("000");
             var str = time + "  " + type + "  " + message+"\r\n";
             Logs.Enqueue(str);
         }
