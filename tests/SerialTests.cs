@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Ports;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Bmb05106BLL;
@@ -57,8 +55,7 @@ namespace Bmb05106Tests
             Assert.Equal(new byte[] { 0xAA, 0x06, 0xB0, 0x02, 0x04, 0x9A }, received);
             // The runtime can still raise DataReceived just after the port has been closed.
             port.Disconnect();
-            var raise = typeof(SerialPort).GetMethod("OnDataReceived", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SerialDataReceivedEventArgs) }, null);
-            raise.Invoke(port.serialPort, new[] { Activator.CreateInstance(typeof(SerialDataReceivedEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { SerialData.Chars }, null) });
+            DataReceivedPump.Raise(port.serialPort);
             Assert.False(new SerialPortHelper().Connect("/dev/null/none"));
         }
 
