@@ -65,33 +65,33 @@ namespace Bmb05106DAL
             StringBuilder strSql = new StringBuilder();
             strSql.Append("select id,userId,date, age , heightCm , sex, weightKg, z20KhzRightArmEnCode, z20KhzLeftArmEnCode, z20KhzTrunkEnCode, z20KhzRightLegEnCode, z20KhzLeftLegEnCode,  z100KhzRightArmEnCode, z100KhzLeftArmEnCode, z100KhzTrunkEnCode, z100KhzRightLegEnCode,z100KhzLeftLegEnCode, phase50KHz ");
             strSql.Append(" from Body270Info ");
-            SQLiteDataReader dataSet = SqLiteHelper.ExecuteReader(strSql.ToString());
-            List<Body270Info> body270aa = new List<Body270Info>();
-            while (dataSet.Read())
+            SQLiteDataReader reader = SqLiteHelper.ExecuteReader(strSql.ToString());
+            List<Body270Info> body270Infos = new List<Body270Info>();
+            while (reader.Read())
             {
-                body270aa.Add(new Body270Info()
+                body270Infos.Add(new Body270Info()
                 {
-                    UserId = (String)dataSet["userId"],
-                    Phase50KHz = (double)dataSet["phase50KHz"],
-                    Age = Convert.ToUInt32(dataSet["age"]),
-                    HeightCm = Convert.ToUInt32(dataSet["heightCm"]),
-                    Sex = Convert.ToUInt32(dataSet["sex"]),
-                    WeightKg = Convert.ToDouble(dataSet["weightKg"]),
-                    Z20KhzRightArmEnCode = Convert.ToUInt32(dataSet["z20KhzRightArmEnCode"]),
-                    Z20KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z20KhzLeftArmEnCode"]),
-                    Z20KhzTrunkEnCode = Convert.ToUInt32(dataSet["z20KhzTrunkEnCode"]),
-                    Z20KhzRightLegEnCode = Convert.ToUInt32(dataSet["z20KhzRightLegEnCode"]),
-                    Z20KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z20KhzLeftLegEnCode"]),
-                    Z100KhzRightArmEnCode = Convert.ToUInt32(dataSet["z100KhzRightArmEnCode"]),
-                    Z100KhzLeftArmEnCode = Convert.ToUInt32(dataSet["z100KhzLeftArmEnCode"]),
-                    Z100KhzTrunkEnCode = Convert.ToUInt32(dataSet["z100KhzTrunkEnCode"]),
-                    Z100KhzRightLegEnCode = Convert.ToUInt32(dataSet["z100KhzRightLegEnCode"]),
-                    Z100KhzLeftLegEnCode = Convert.ToUInt32(dataSet["z100KhzLeftLegEnCode"])
+                    UserId = (String)reader["userId"],
+                    Phase50KHz = (double)reader["phase50KHz"],
+                    Age = Convert.ToUInt32(reader["age"]),
+                    HeightCm = Convert.ToUInt32(reader["heightCm"]),
+                    Sex = Convert.ToUInt32(reader["sex"]),
+                    WeightKg = Convert.ToDouble(reader["weightKg"]),
+                    Z20KhzRightArmEnCode = Convert.ToUInt32(reader["z20KhzRightArmEnCode"]),
+                    Z20KhzLeftArmEnCode = Convert.ToUInt32(reader["z20KhzLeftArmEnCode"]),
+                    Z20KhzTrunkEnCode = Convert.ToUInt32(reader["z20KhzTrunkEnCode"]),
+                    Z20KhzRightLegEnCode = Convert.ToUInt32(reader["z20KhzRightLegEnCode"]),
+                    Z20KhzLeftLegEnCode = Convert.ToUInt32(reader["z20KhzLeftLegEnCode"]),
+                    Z100KhzRightArmEnCode = Convert.ToUInt32(reader["z100KhzRightArmEnCode"]),
+                    Z100KhzLeftArmEnCode = Convert.ToUInt32(reader["z100KhzLeftArmEnCode"]),
+                    Z100KhzTrunkEnCode = Convert.ToUInt32(reader["z100KhzTrunkEnCode"]),
+                    Z100KhzRightLegEnCode = Convert.ToUInt32(reader["z100KhzRightLegEnCode"]),
+                    Z100KhzLeftLegEnCode = Convert.ToUInt32(reader["z100KhzLeftLegEnCode"])
 
                 });
             }
-            dataSet.Close();
-            return body270aa;
+            reader.Close();
+            return body270Infos;
         }
     }
 }
