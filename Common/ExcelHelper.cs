@@ -57,7 +57,7 @@ namespace Common
                 }
                 excelWorksheet.Row(serialRow + i).CustomHeight = true;
             }
-            ExcelSheetStyle(ref excelWorksheet);
+            ExcelSheetStyle(excelWorksheet);
             // FileMode.Create creates or truncates the file, and SaveAs writes the whole package,
             // including the untouched sheets, back to the same path.
             var file = new FileStream(path, FileMode.Create);
@@ -111,7 +111,7 @@ namespace Common
             // from cell B1 (the yName header).
             excelChart.Series.Add(yAddr, xAddr).HeaderAddress = excelWorksheet.Cells[1, 2];
 
-            ExcelSheetStyle(ref excelWorksheet);
+            ExcelSheetStyle(excelWorksheet);
             var file = new FileStream(path, FileMode.Create);
             try
             {
@@ -158,7 +158,7 @@ namespace Common
         /// Centers every cell both ways, keeps text on one line and shrinks it to fit. It also
         /// freezes the panes at row 2, so the header row stays visible while scrolling.
         /// </summary>
-        private static void ExcelSheetStyle(ref ExcelWorksheet worksheet)
+        private static void ExcelSheetStyle(ExcelWorksheet worksheet)
         {
             worksheet.Cells.Style.VerticalAlignment = ExcelVerticalAlignment.Center;
             worksheet.Cells.Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
@@ -205,8 +205,7 @@ namespace Common
             using (var objPackage = new ExcelPackage(new FileInfo(fileName)))
             {
                 //excel的第1个工作簿
-                var str = objPackage.Workbook.Worksheets[1].Cells[row, column].Value;
-                return GetString(str);
+                return GetString(objPackage.Workbook.Worksheets[1].Cells[row, column].Value);
             }
         }
 

@@ -25,7 +25,7 @@ namespace Common
         {
             // The handler is attached once here, before any connect, so reopening the port does
             // not add a second subscription.
-            serialPort.DataReceived += SerialPort_DataReceivedAsync;
+            serialPort.DataReceived += SerialPort_DataReceived;
             syncRoot = new object();
         }
 
@@ -110,7 +110,7 @@ namespace Common
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SerialPort_DataReceivedAsync(object sender, SerialDataReceivedEventArgs e)
+        private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             // SerialPort raises this event on a worker thread, so ReceiveData subscribers run off
             // the UI thread and must marshal any control updates.

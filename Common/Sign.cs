@@ -21,14 +21,11 @@ namespace Common
             // Keys are sorted, so the result does not depend on dictionary order: {b:2, a:1} gives
             // "a=1&b=2" once the trailing & is cut off. An empty map makes the Substring length
             // -1, which throws, so at least one entry is required.
-            var vDic = paramsMap.OrderBy(objDic => objDic.Key);
             var str = new StringBuilder();
 
-            foreach (KeyValuePair<string, string> kv in vDic)
+            foreach (KeyValuePair<string, string> kv in paramsMap.OrderBy(objDic => objDic.Key))
             {
-                string pKey = kv.Key;
-                string pValue = kv.Value;
-                str.Append(pKey + "=" + pValue + "&");
+                str.Append(kv.Key + "=" + kv.Value + "&");
             }
             return str.ToString().Substring(0, str.ToString().Length - 1);
         }

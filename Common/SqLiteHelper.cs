@@ -29,26 +29,19 @@ namespace Common
         /// </summary>
         private static void PrepareCommand(SQLiteCommand cmd, SQLiteConnection conn, string sqlStr, params SQLiteParameter[] parameters)
         {
-            try
+            if (conn.State != ConnectionState.Open)
             {
-                if (conn.State != ConnectionState.Open)
-                {
-                    conn.Open();
-                }
-                cmd.Parameters.Clear();
-                cmd.Connection = conn;
-                cmd.CommandText = sqlStr;
-                cmd.CommandType = CommandType.Text;
-                cmd.CommandTimeout = 30;
-                if (parameters == null) return;
-                foreach (SQLiteParameter parameter in parameters)
-                {
-                    cmd.Parameters.AddWithValue(parameter.ParameterName, parameter.Value);
-                }
+                conn.Open();
             }
-            catch (Exception)
+            cmd.Parameters.Clear();
+            cmd.Connection = conn;
+            cmd.CommandText = sqlStr;
+            cmd.CommandType = CommandType.Text;
+            cmd.CommandTimeout = 30;
+            if (parameters == null) return;
+            foreach (SQLiteParameter parameter in parameters)
             {
-                throw;
+                cmd.Parameters.AddWithValue(parameter.ParameterName, parameter.Value);
             }
         }
 
@@ -58,7 +51,7 @@ namespace Common
             {
                 using (var cmd = new SQLiteCommand())
                 {
-                    var valueDAtaSet = new DataSet();
+                    var valueDataSet = new DataSet();
                     try
                     {
                         PrepareCommand(cmd, objConn, sqlStr, parameters);
@@ -66,12 +59,12 @@ namespace Common
                         // that same DataSet. An error therefore gives an empty or partial result,
                         // not an exception.
                         var sda = new SQLiteDataAdapter(cmd);
-                        sda.Fill(valueDAtaSet);
-                        return valueDAtaSet;
+                        sda.Fill(valueDataSet);
+                        return valueDataSet;
                     }
                     catch (Exception)
                     {
-                        return valueDAtaSet;
+                        return valueDataSet;
                     }
                 }
             }
@@ -164,8 +157,7 @@ namespace Common
                     try
                     {
                         PrepareCommand(cmd, objConn, sqlStr, parameters);
-                        var validata = cmd.ExecuteNonQuery();
-                        return validata;
+                        return cmd.ExecuteNonQuery();
                     }
                     catch (Exception)
                     {
@@ -214,8 +206,7 @@ namespace Common
                     try
                     {
                         PrepareCommand(cmd, objConn, sqlStr, p);
-                        var val = cmd.ExecuteScalar();
-                        return val;
+                        return cmd.ExecuteScalar();
                     }
                     catch (Exception)
                     {
@@ -237,8 +228,7 @@ namespace Common
                 try
                 {
                     connection.Open();
-                    var rows = cmd.ExecuteNonQuery();
-                    return rows;
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (SQLiteException e)
                 {
@@ -262,8 +252,7 @@ namespace Common
                 try
                 {
                     connection.Open();
-                    var rows = cmd.ExecuteNonQuery();
-                    return rows;
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (SQLiteException e)
                 {
