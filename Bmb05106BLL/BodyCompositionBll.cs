@@ -108,19 +108,19 @@ namespace Bmb05106BLL
                 string levelStr = item["level"]?.ToString();
                 if (levelStr != null)
                 {
-                    JObject descJsonObj = (JObject)JsonConvert.DeserializeObject(levelStr);
-                    dataItem.Level = descJsonObj?["level"]?.ToString();
-                    string standStr = descJsonObj?["stand"]?.ToString();
+                    JObject levelJsonObj = (JObject)JsonConvert.DeserializeObject(levelStr);
+                    dataItem.Level = levelJsonObj?["level"]?.ToString();
+                    string standStr = levelJsonObj?["stand"]?.ToString();
                     if (standStr != null)
                     {
                         // Stand is only created when the level JSON has a stand entry, and it
                         // stays unset otherwise. Each reference-range element is kept as text.
                         dataItem.Stand = new List<string>();
                         //解析stand字段中的 JSON
-                        JArray descJsonObjArray = (JArray)JsonConvert.DeserializeObject(standStr);
-                        if (descJsonObjArray != null)
+                        JArray standJsonArray = (JArray)JsonConvert.DeserializeObject(standStr);
+                        if (standJsonArray != null)
                         {
-                            foreach (JToken itemArray in descJsonObjArray)
+                            foreach (JToken itemArray in standJsonArray)
                             {
                                 dataItem.Stand.Add(itemArray.ToString());
                             }

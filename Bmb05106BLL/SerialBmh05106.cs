@@ -20,7 +20,6 @@ namespace Bmb05106BLL
         private const int frameLenMin = 5;
         private const int frameLenMax = 128;
         private const byte frameHeader = 0xAA;
-        private const byte frameTail = 0x55;
 
         public event EventHandler WeightStatusUpdateEvent05106;
         public event EventHandler ImpedanceStatusUpdateEvent05106;
@@ -879,10 +878,9 @@ namespace Bmb05106BLL
         private void AddLog(string message, string type = "")
         {
             var now = DateTime.Now;
-            var time0 = now.ToString(CultureInfo.InvariantCulture);
             // The milliseconds of the same clock read follow a dot, padded to three digits. For
             // example, "…12:00:05" with 7 ms becomes "…12:00:05.007".
-            var time = time0 + "." + now.Millisecond.ToString("000");
+            var time = now.ToString(CultureInfo.InvariantCulture) + "." + now.Millisecond.ToString("000");
             var str = time + "  " + type + "  " + message+"\r\n";
             Logs.Enqueue(str);
         }
