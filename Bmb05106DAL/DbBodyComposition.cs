@@ -11,6 +11,12 @@ namespace Bmb05106DAL
 {
     public class DbBodyComposition
     {
+        /// <summary>
+        /// The column name as SQLite quotes an identifier: in double quotes, with any quote inside
+        /// doubled. The existence check, the alter and the insert all use this one form.
+        /// </summary>
+        private static string Quoted(string name) => "\"" + name.Replace("\"", "\"\"") + "\"";
+
         public bool AddBodyComposition(string userid, BodyComposition bodyComposition)
         {
             StringBuilder strSql = new StringBuilder();
@@ -19,12 +25,12 @@ namespace Bmb05106DAL
             { 
                 strSql.Clear();
                 strSql.Append("select * from sqlite_master  where name='BodyCompositionBody270' and sql like @columnPattern");
-                DataSet dataSet = SqLiteHelper.ExecuteQueryDataSet(strSql.ToString(), new SQLiteParameter("@columnPattern", "%\"" + item.Name.Replace("\"", "\"\"") + "\"%"));
+                DataSet dataSet = SqLiteHelper.ExecuteQueryDataSet(strSql.ToString(), new SQLiteParameter("@columnPattern", "%" + Quoted(item.Name) + "%"));
                 if (dataSet != null && dataSet.Tables.Count > 0 && dataSet.Tables[0].Rows.Count == 0)
                 { 
                 
                     strSql.Clear();
-                    strSql.Append("alter table BodyCompositionBody270  add column \"" + item.Name.Replace("\"", "\"\"") + "\" text");
+                    strSql.Append("alter table BodyCompositionBody270  add column " + Quoted(item.Name) + " text");
                     SqLiteHelper.ExecuteNonQuery(strSql.ToString());
                 }
             }
@@ -34,7 +40,7 @@ namespace Bmb05106DAL
             var parameters = new List<SQLiteParameter> { new SQLiteParameter("@userId", userid) };
             for (int i = 0; i < bodyComposition.BodyCompositions.Count; i++)
             {
-                strSql.Append(", \"" + bodyComposition.BodyCompositions[i].Name.Replace("\"", "\"\"") + "\"");
+                strSql.Append(", " + Quoted(bodyComposition.BodyCompositions[i].Name));
                 parameters.Add(new SQLiteParameter("@value" + i, bodyComposition.BodyCompositions[i].Value));
             }
             strSql.Append(") values (" + string.Join(", ", parameters.Select(p => p.ParameterName)) + ")");
